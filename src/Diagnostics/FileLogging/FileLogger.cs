@@ -1,0 +1,73 @@
+namespace Diagnostics.FileLogging {
+    using System;
+    using System.Diagnostics;
+    using System.IO;
+
+    internal static class FileLogger {
+        private static object _syncRoot;
+        private static string _currentFileName;
+
+        public static void WriteEntry(string category, string message, bool debugOnly) {
+            if ((debugOnly && !IsDebugEnabled())) {
+                return;
+            }
+            lock (_syncRoot) {
+                string line = (Resources.StringTable.jPXiV6e8GH(-825272612 << 2 ^ 993877888) + (DateTime.Now.ToString(Resources.StringTable.jPXiV6e8GH(~1081621861 ^ -1081621332)) + Resources.StringTable.jPXiV6e8GH(~1081621861 ^ -1081620594)));
+                if ((category != null)) {
+                    line = (line
+                                + (category + Resources.StringTable.jPXiV6e8GH(-1564964010 ^ -1564963254)));
+                }
+                line += message;
+                string fileName = GetFileName();
+                string filePath;
+                if ((!string.IsNullOrEmpty(_currentFileName) && _currentFileName != fileName)) {
+                    DirectoryInfo logDirectory = new DirectoryInfo(Paths.PathProvider.DOa10uOQiO());
+                    foreach (FileInfo file in logDirectory.GetFiles()) {
+                        if ((file.Name != _currentFileName && file.Name != fileName)) { 
+                            try {
+                                file.Delete();
+                            }
+                            catch {
+                            }
+                        }
+                    }
+                    _currentFileName = fileName;
+                }
+                else {
+                    _currentFileName = fileName;
+                }
+                filePath = Path.Combine(Paths.PathProvider.DOa10uOQiO(), _currentFileName);
+                Console.WriteLine(line);
+                try {
+                    File.AppendAllText(filePath, line);
+                }
+                catch {
+                }
+            }
+        }
+
+        public static void WriteMessage(string message, bool debugOnly) {
+            WriteEntry(null, message, debugOnly);
+        }
+
+        private static string GetFileName() {
+            return (DateTime.Now.ToString(Resources.StringTable.jPXiV6e8GH(-947452244 ^ -947453344)) + Resources.StringTable.jPXiV6e8GH(unchecked(-1416664954 - 1918060150) ^ 960243444));
+        }
+
+        private static bool IsDebugEnabled() {
+            bool enabled = false;
+            try {
+                string flagPath = Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName), Resources.StringTable.jPXiV6e8GH(-1345811490 ^ -1345810694));
+                enabled = (File.Exists(flagPath) && (File.ReadAllText(flagPath).Trim().ToLower() == Resources.StringTable.jPXiV6e8GH(1890516487 ^ 1890515773)));
+            }
+            catch {
+            }
+            return enabled;
+        }
+
+        static FileLogger() {
+            Resources.StringTable.Lc9iagpEe1();
+            _syncRoot = new object();
+        }
+    }
+}

@@ -1,0 +1,54 @@
+namespace wfI72V1cpS1Z1hcMR3o {
+    using Newtonsoft.Json.Linq;
+
+    internal class EndpointSettings {
+        private JObject _settings;
+        private string _endpoint;
+        private string _apiKey;
+        private bool _isEnabled;
+
+        public EndpointSettings(JObject settings) {
+            this._settings = settings;
+        }
+
+        public string Endpoint {
+            get {
+                if ((this._endpoint == null)) {
+                    this._endpoint = this._settings[Resources.StringTable.jPXiV6e8GH(-283981681 ^ -283980057)]?.ToString();
+                }
+                return this._endpoint;
+            }
+            set {
+                this._endpoint = value;
+            }
+        }
+
+        public string ApiKey {
+            get {
+                if ((this._apiKey == null)) {
+                    this._apiKey = this._settings[Resources.StringTable.jPXiV6e8GH(unchecked(-(-935596900)) ^ 935597334)]?.ToString();
+                }
+                return this._apiKey;
+            }
+            set {
+                this._apiKey = value;
+            }
+        }
+
+        public bool IsEnabled {
+            get {
+                if ((!this._isEnabled)) {
+                    bool.TryParse(this._settings[Resources.StringTable.jPXiV6e8GH(331493796 ^ 331495386)]?.ToString(), out this._isEnabled);
+                }
+                return this._isEnabled;
+            }
+            set {
+                this._isEnabled = value;
+            }
+        }
+
+        static EndpointSettings() {
+            Resources.StringTable.Lc9iagpEe1();
+        }
+    }
+}
