@@ -1,0 +1,10 @@
+namespace Paths {
+    using System;
+    using System.IO;
+
+    internal static class PathProvider {
+        public static string DOa10uOQiO() {
+            return Directory.CreateDirectory(Path.Combine(AppContext.BaseDirectory, "logs")).FullName;
+        }
+    }
+}

@@ -1,0 +1,14 @@
+// Stand-in for the program's hidden string table. The real table hides the program's own strings
+// from a reader; this project decodes none of them, so this stand-in holds no strings: every
+// lookup answers string.Empty and the initializer does nothing.
+namespace Resources {
+
+    internal static class StringTable {
+        public static string jPXiV6e8GH(int id) {
+            return string.Empty;
+        }
+
+        public static void Lc9iagpEe1() {
+        }
+    }
+}
