@@ -41,7 +41,7 @@ public struct ParentProcessUtilities
     /// <returns>An instance of the Process class.</returns>
     public static Process GetParentProcess(int id)
     {
-        Process process = Process.GetProcessById(id);
+        using Process process = Process.GetProcessById(id);
         return GetParentProcess(process.Handle);
     }
 

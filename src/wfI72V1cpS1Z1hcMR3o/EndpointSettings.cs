@@ -5,7 +5,7 @@ namespace wfI72V1cpS1Z1hcMR3o {
         private JObject _settings;
         private string _endpoint;
         private string _apiKey;
-        private bool _isEnabled;
+        private bool? _isEnabled;
 
         public EndpointSettings(JObject settings) {
             this._settings = settings;
@@ -37,10 +37,11 @@ namespace wfI72V1cpS1Z1hcMR3o {
 
         public bool IsEnabled {
             get {
-                if ((!this._isEnabled)) {
-                    bool.TryParse(this._settings[Resources.StringTable.jPXiV6e8GH(331493796 ^ 331495386)]?.ToString(), out this._isEnabled);
+                if ((this._isEnabled == null)) {
+                    bool.TryParse(this._settings[Resources.StringTable.jPXiV6e8GH(331493796 ^ 331495386)]?.ToString(), out bool isEnabled);
+                    this._isEnabled = isEnabled;
                 }
-                return this._isEnabled;
+                return this._isEnabled.Value;
             }
             set {
                 this._isEnabled = value;

@@ -1,0 +1,20 @@
+using Newtonsoft.Json.Linq;
+using wfI72V1cpS1Z1hcMR3o;
+using Xunit;
+
+namespace PMService.Tests
+{
+    public class EndpointSettingsTests
+    {
+        [Fact]
+        public void IsEnabledReadsTheSettingAndKeepsAnExplicitDisable()
+        {
+            // The key comes from the same table lookup that EndpointSettings reads it with.
+            EndpointSettings settings = new EndpointSettings(new JObject { [Resources.StringTable.jPXiV6e8GH(331493796 ^ 331495386)] = "true" });
+            Assert.True(settings.IsEnabled);
+
+            settings.IsEnabled = false;
+            Assert.False(settings.IsEnabled);
+        }
+    }
+}
