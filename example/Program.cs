@@ -3,7 +3,7 @@ using Cryptography.HexCipher;
 using Diagnostics.FileLogging;
 using Newtonsoft.Json.Linq;
 using RemoteWebAccess;
-using wfI72V1cpS1Z1hcMR3o;
+using Configuration;
 
 namespace PM.Service.Example
 {

@@ -1,5 +1,5 @@
 using Newtonsoft.Json.Linq;
-using wfI72V1cpS1Z1hcMR3o;
+using Configuration;
 using Xunit;
 
 namespace PMService.Tests

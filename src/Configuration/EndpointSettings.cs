@@ -1,4 +1,4 @@
-namespace wfI72V1cpS1Z1hcMR3o {
+namespace Configuration {
     using Newtonsoft.Json.Linq;
 
     internal class EndpointSettings {
