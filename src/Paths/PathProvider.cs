@@ -3,7 +3,7 @@ namespace Paths {
     using System.IO;
 
     internal static class PathProvider {
-        public static string DOa10uOQiO() {
+        public static string GetLogDirectory() {
             return Directory.CreateDirectory(Path.Combine(AppContext.BaseDirectory, "logs")).FullName;
         }
     }

@@ -21,7 +21,7 @@ namespace Diagnostics.FileLogging {
                 string fileName = GetFileName();
                 string filePath;
                 if ((!string.IsNullOrEmpty(_currentFileName) && _currentFileName != fileName)) {
-                    DirectoryInfo logDirectory = new DirectoryInfo(Paths.PathProvider.DOa10uOQiO());
+                    DirectoryInfo logDirectory = new DirectoryInfo(Paths.PathProvider.GetLogDirectory());
                     foreach (FileInfo file in logDirectory.GetFiles()) {
                         if ((file.Name != _currentFileName && file.Name != fileName)) { 
                             try {
@@ -36,7 +36,7 @@ namespace Diagnostics.FileLogging {
                 else {
                     _currentFileName = fileName;
                 }
-                filePath = Path.Combine(Paths.PathProvider.DOa10uOQiO(), _currentFileName);
+                filePath = Path.Combine(Paths.PathProvider.GetLogDirectory(), _currentFileName);
                 Console.WriteLine(line);
                 try {
                     File.AppendAllText(filePath, line);
