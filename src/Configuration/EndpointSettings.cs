@@ -14,7 +14,7 @@ namespace Configuration {
         public string Endpoint {
             get {
                 if ((this._endpoint == null)) {
-                    this._endpoint = this._settings[Resources.StringTable.jPXiV6e8GH(-283981681 ^ -283980057)]?.ToString();
+                    this._endpoint = this._settings[Resources.StringTable.GetString(-283981681 ^ -283980057)]?.ToString();
                 }
                 return this._endpoint;
             }
@@ -26,7 +26,7 @@ namespace Configuration {
         public string ApiKey {
             get {
                 if ((this._apiKey == null)) {
-                    this._apiKey = this._settings[Resources.StringTable.jPXiV6e8GH(unchecked(-(-935596900)) ^ 935597334)]?.ToString();
+                    this._apiKey = this._settings[Resources.StringTable.GetString(unchecked(-(-935596900)) ^ 935597334)]?.ToString();
                 }
                 return this._apiKey;
             }
@@ -38,7 +38,7 @@ namespace Configuration {
         public bool IsEnabled {
             get {
                 if ((this._isEnabled == null)) {
-                    bool.TryParse(this._settings[Resources.StringTable.jPXiV6e8GH(331493796 ^ 331495386)]?.ToString(), out bool isEnabled);
+                    bool.TryParse(this._settings[Resources.StringTable.GetString(331493796 ^ 331495386)]?.ToString(), out bool isEnabled);
                     this._isEnabled = isEnabled;
                 }
                 return this._isEnabled.Value;
@@ -49,7 +49,7 @@ namespace Configuration {
         }
 
         static EndpointSettings() {
-            Resources.StringTable.Lc9iagpEe1();
+            Resources.StringTable.Initialize();
         }
     }
 }

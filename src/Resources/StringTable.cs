@@ -4,11 +4,11 @@
 namespace Resources {
 
     internal static class StringTable {
-        public static string jPXiV6e8GH(int id) {
+        public static string GetString(int id) {
             return string.Empty;
         }
 
-        public static void Lc9iagpEe1() {
+        public static void Initialize() {
         }
     }
 }

@@ -10,7 +10,7 @@ namespace PMService.Tests
         public void IsEnabledReadsTheSettingAndKeepsAnExplicitDisable()
         {
             // The key comes from the same table lookup that EndpointSettings reads it with.
-            EndpointSettings settings = new EndpointSettings(new JObject { [Resources.StringTable.jPXiV6e8GH(331493796 ^ 331495386)] = "true" });
+            EndpointSettings settings = new EndpointSettings(new JObject { [Resources.StringTable.GetString(331493796 ^ 331495386)] = "true" });
             Assert.True(settings.IsEnabled);
 
             settings.IsEnabled = false;

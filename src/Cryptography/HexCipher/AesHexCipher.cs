@@ -11,8 +11,8 @@ namespace Cryptography.HexCipher {
                 aes.KeySize = 0xC0;
                 aes.Mode = CipherMode.CBC;
                 aes.Padding = PaddingMode.PKCS7;
-                byte[] key = Convert.FromBase64String(Resources.StringTable.jPXiV6e8GH(-841809779 ^ -841808603));
-                byte[] iv = Convert.FromBase64String(Resources.StringTable.jPXiV6e8GH(-2008444763 ^ -2008443575));
+                byte[] key = Convert.FromBase64String(Resources.StringTable.GetString(-841809779 ^ -841808603));
+                byte[] iv = Convert.FromBase64String(Resources.StringTable.GetString(-2008444763 ^ -2008443575));
                 using (ICryptoTransform encryptor = aes.CreateEncryptor(key, iv)) {
                     using (MemoryStream buffer = new MemoryStream()) {
                         using (CryptoStream cryptoStream = new CryptoStream(buffer, encryptor, CryptoStreamMode.Write)) {
@@ -33,8 +33,8 @@ namespace Cryptography.HexCipher {
                 aes.KeySize = 0xC0;
                 aes.Mode = CipherMode.CBC;
                 aes.Padding = PaddingMode.PKCS7;
-                byte[] key = Convert.FromBase64String(Resources.StringTable.jPXiV6e8GH(~1532995310 ^ -1532994375));
-                byte[] iv = Convert.FromBase64String(Resources.StringTable.jPXiV6e8GH(~1081621861 ^ -1081620618));
+                byte[] key = Convert.FromBase64String(Resources.StringTable.GetString(~1532995310 ^ -1532994375));
+                byte[] iv = Convert.FromBase64String(Resources.StringTable.GetString(~1081621861 ^ -1081620618));
                 byte[] cipherBytes = FromHex(cipherText);
                 using (ICryptoTransform decryptor = aes.CreateDecryptor(key, iv)) {
                     using (MemoryStream buffer = new MemoryStream(cipherBytes)) {
@@ -52,7 +52,7 @@ namespace Cryptography.HexCipher {
         public static string ToHex(byte[] bytes) {
             StringBuilder builder = new StringBuilder(bytes.Length * 0x2);
             foreach (byte value in bytes) {
-                builder.AppendFormat(Resources.StringTable.jPXiV6e8GH(-785499838 ^ -785498270), value);
+                builder.AppendFormat(Resources.StringTable.GetString(-785499838 ^ -785498270), value);
             }
             return builder.ToString();
         }
@@ -67,7 +67,7 @@ namespace Cryptography.HexCipher {
         }
 
         static AesHexCipher() {
-            Resources.StringTable.Lc9iagpEe1();
+            Resources.StringTable.Initialize();
         }
     }
 }

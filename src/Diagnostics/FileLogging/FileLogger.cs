@@ -12,10 +12,10 @@ namespace Diagnostics.FileLogging {
                 return;
             }
             lock (_syncRoot) {
-                string line = (Resources.StringTable.jPXiV6e8GH(-825272612 << 2 ^ 993877888) + (DateTime.Now.ToString(Resources.StringTable.jPXiV6e8GH(~1081621861 ^ -1081621332)) + Resources.StringTable.jPXiV6e8GH(~1081621861 ^ -1081620594)));
+                string line = (Resources.StringTable.GetString(-825272612 << 2 ^ 993877888) + (DateTime.Now.ToString(Resources.StringTable.GetString(~1081621861 ^ -1081621332)) + Resources.StringTable.GetString(~1081621861 ^ -1081620594)));
                 if ((category != null)) {
                     line = (line
-                                + (category + Resources.StringTable.jPXiV6e8GH(-1564964010 ^ -1564963254)));
+                                + (category + Resources.StringTable.GetString(-1564964010 ^ -1564963254)));
                 }
                 line += message;
                 string fileName = GetFileName();
@@ -51,14 +51,14 @@ namespace Diagnostics.FileLogging {
         }
 
         private static string GetFileName() {
-            return (DateTime.Now.ToString(Resources.StringTable.jPXiV6e8GH(-947452244 ^ -947453344)) + Resources.StringTable.jPXiV6e8GH(unchecked(-1416664954 - 1918060150) ^ 960243444));
+            return (DateTime.Now.ToString(Resources.StringTable.GetString(-947452244 ^ -947453344)) + Resources.StringTable.GetString(unchecked(-1416664954 - 1918060150) ^ 960243444));
         }
 
         private static bool IsDebugEnabled() {
             bool enabled = false;
             try {
-                string flagPath = Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName), Resources.StringTable.jPXiV6e8GH(-1345811490 ^ -1345810694));
-                enabled = (File.Exists(flagPath) && (File.ReadAllText(flagPath).Trim().ToLower() == Resources.StringTable.jPXiV6e8GH(1890516487 ^ 1890515773)));
+                string flagPath = Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName), Resources.StringTable.GetString(-1345811490 ^ -1345810694));
+                enabled = (File.Exists(flagPath) && (File.ReadAllText(flagPath).Trim().ToLower() == Resources.StringTable.GetString(1890516487 ^ 1890515773)));
             }
             catch {
             }
@@ -66,7 +66,7 @@ namespace Diagnostics.FileLogging {
         }
 
         static FileLogger() {
-            Resources.StringTable.Lc9iagpEe1();
+            Resources.StringTable.Initialize();
             _syncRoot = new object();
         }
     }
