@@ -13,7 +13,7 @@ namespace Configuration {
 
         public string Endpoint {
             get {
-                if ((this._endpoint == null)) {
+                if (this._endpoint == null) {
                     this._endpoint = this._settings[Resources.StringTable.GetString(-283981681 ^ -283980057)]?.ToString();
                 }
                 return this._endpoint;
@@ -25,7 +25,7 @@ namespace Configuration {
 
         public string ApiKey {
             get {
-                if ((this._apiKey == null)) {
+                if (this._apiKey == null) {
                     this._apiKey = this._settings[Resources.StringTable.GetString(unchecked(-(-935596900)) ^ 935597334)]?.ToString();
                 }
                 return this._apiKey;
@@ -37,7 +37,7 @@ namespace Configuration {
 
         public bool IsEnabled {
             get {
-                if ((this._isEnabled == null)) {
+                if (this._isEnabled == null) {
                     bool.TryParse(this._settings[Resources.StringTable.GetString(331493796 ^ 331495386)]?.ToString(), out bool isEnabled);
                     this._isEnabled = isEnabled;
                 }

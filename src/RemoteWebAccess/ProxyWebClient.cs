@@ -137,7 +137,7 @@ namespace RemoteWebAccess
                 webClient.Proxy = proxy;
                 webClient.Encoding = System.Text.Encoding.UTF8;
                 // Måste finnas senare än efter proxy etc...
-                string jsonresult = ((Newtonsoft.Json.Linq.JToken)json).ToString(Newtonsoft.Json.Formatting.None);
+                string jsonresult = json.ToString(Newtonsoft.Json.Formatting.None);
 
                 webClient.Headers[System.Net.HttpRequestHeader.ContentType] = StringTable.Get(-1238130082 ^ -1238130682);
                 

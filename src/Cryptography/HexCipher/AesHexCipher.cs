@@ -8,7 +8,7 @@ namespace Cryptography.HexCipher {
         public static string Encrypt(string plainText) {
             string result = null;
             using (Aes aes = Aes.Create()) {
-                aes.KeySize = 0xC0;
+                aes.KeySize = 192;
                 aes.Mode = CipherMode.CBC;
                 aes.Padding = PaddingMode.PKCS7;
                 byte[] key = Convert.FromBase64String(Resources.StringTable.GetString(-841809779 ^ -841808603));
@@ -30,7 +30,7 @@ namespace Cryptography.HexCipher {
         public static string Decrypt(string cipherText) {
             string result = null;
             using (Aes aes = Aes.Create()) {
-                aes.KeySize = 0xC0;
+                aes.KeySize = 192;
                 aes.Mode = CipherMode.CBC;
                 aes.Padding = PaddingMode.PKCS7;
                 byte[] key = Convert.FromBase64String(Resources.StringTable.GetString(~1532995310 ^ -1532994375));
@@ -50,7 +50,7 @@ namespace Cryptography.HexCipher {
         }
 
         public static string ToHex(byte[] bytes) {
-            StringBuilder builder = new StringBuilder(bytes.Length * 0x2);
+            StringBuilder builder = new StringBuilder(bytes.Length * 2);
             foreach (byte value in bytes) {
                 builder.AppendFormat(Resources.StringTable.GetString(-785499838 ^ -785498270), value);
             }
@@ -59,9 +59,9 @@ namespace Cryptography.HexCipher {
 
         public static byte[] FromHex(string hex) {
             int length = hex.Length;
-            byte[] byteArray = new byte[length / 0x2];
-            for (int i = 0x0; (i < length); i += 0x2) {
-                byteArray[(i / 0x2)] = Convert.ToByte(hex.Substring(i, 0x2), 16);
+            byte[] byteArray = new byte[length / 2];
+            for (int i = 0; i < length; i += 2) {
+                byteArray[i / 2] = Convert.ToByte(hex.Substring(i, 2), 16);
             }
             return byteArray;
         }

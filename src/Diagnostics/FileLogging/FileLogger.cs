@@ -8,22 +8,20 @@ namespace Diagnostics.FileLogging {
         private static string _currentFileName;
 
         public static void WriteEntry(string category, string message, bool debugOnly) {
-            if ((debugOnly && !IsDebugEnabled())) {
+            if (debugOnly && !IsDebugEnabled()) {
                 return;
             }
             lock (_syncRoot) {
-                string line = (Resources.StringTable.GetString(-825272612 << 2 ^ 993877888) + (DateTime.Now.ToString(Resources.StringTable.GetString(~1081621861 ^ -1081621332)) + Resources.StringTable.GetString(~1081621861 ^ -1081620594)));
-                if ((category != null)) {
-                    line = (line
-                                + (category + Resources.StringTable.GetString(-1564964010 ^ -1564963254)));
+                string line = Resources.StringTable.GetString(-825272612 << 2 ^ 993877888) + DateTime.Now.ToString(Resources.StringTable.GetString(~1081621861 ^ -1081621332)) + Resources.StringTable.GetString(~1081621861 ^ -1081620594);
+                if (category != null) {
+                    line += category + Resources.StringTable.GetString(-1564964010 ^ -1564963254);
                 }
                 line += message;
                 string fileName = GetFileName();
-                string filePath;
-                if ((!string.IsNullOrEmpty(_currentFileName) && _currentFileName != fileName)) {
+                if (!string.IsNullOrEmpty(_currentFileName) && _currentFileName != fileName) {
                     DirectoryInfo logDirectory = new DirectoryInfo(Paths.PathProvider.GetLogDirectory());
                     foreach (FileInfo file in logDirectory.GetFiles()) {
-                        if ((file.Name != _currentFileName && file.Name != fileName)) { 
+                        if (file.Name != _currentFileName && file.Name != fileName) {
                             try {
                                 file.Delete();
                             }
@@ -36,7 +34,7 @@ namespace Diagnostics.FileLogging {
                 else {
                     _currentFileName = fileName;
                 }
-                filePath = Path.Combine(Paths.PathProvider.GetLogDirectory(), _currentFileName);
+                string filePath = Path.Combine(Paths.PathProvider.GetLogDirectory(), _currentFileName);
                 Console.WriteLine(line);
                 try {
                     File.AppendAllText(filePath, line);
@@ -51,14 +49,14 @@ namespace Diagnostics.FileLogging {
         }
 
         private static string GetFileName() {
-            return (DateTime.Now.ToString(Resources.StringTable.GetString(-947452244 ^ -947453344)) + Resources.StringTable.GetString(unchecked(-1416664954 - 1918060150) ^ 960243444));
+            return DateTime.Now.ToString(Resources.StringTable.GetString(-947452244 ^ -947453344)) + Resources.StringTable.GetString(unchecked(-1416664954 - 1918060150) ^ 960243444);
         }
 
         private static bool IsDebugEnabled() {
             bool enabled = false;
             try {
                 string flagPath = Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName), Resources.StringTable.GetString(-1345811490 ^ -1345810694));
-                enabled = (File.Exists(flagPath) && (File.ReadAllText(flagPath).Trim().ToLower() == Resources.StringTable.GetString(1890516487 ^ 1890515773)));
+                enabled = File.Exists(flagPath) && File.ReadAllText(flagPath).Trim().ToLower() == Resources.StringTable.GetString(1890516487 ^ 1890515773);
             }
             catch {
             }
