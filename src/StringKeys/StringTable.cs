@@ -9,11 +9,6 @@ namespace StringKeys
         {
         }
 
-        public static string GetString(int id)
-        {
-            return string.Empty;
-        }
-
         public static string Get(int id)
         {
             return string.Empty;

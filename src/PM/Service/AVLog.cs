@@ -19,9 +19,9 @@ namespace PM.Service
             StringKeys.StringTable.Initialize();
             Bootstrap2.Initialize();
             sourcefile = new Dictionary<LogSource, string>();
-            sourcefile.Add(LogSource.PMService, StringKeys.StringTable.GetString(871849184 ^ 871848118));
-            sourcefile.Add(LogSource.AgentWatch, StringKeys.StringTable.GetString(~1203708201 ^ -1203709256));
-            sourcefile.Add(LogSource.AgentSourceUsage, StringKeys.StringTable.GetString(-1151112720 ^ -1151111816));
+            sourcefile.Add(LogSource.PMService, StringKeys.StringTable.Get(871849184 ^ 871848118));
+            sourcefile.Add(LogSource.AgentWatch, StringKeys.StringTable.Get(~1203708201 ^ -1203709256));
+            sourcefile.Add(LogSource.AgentSourceUsage, StringKeys.StringTable.Get(-1151112720 ^ -1151111816));
             sources = new Dictionary<LogSource, LogWriter>();
             Thread.Sleep(50);
             sources.Add(LogSource.PMService, new LogWriter(sourcefile[LogSource.PMService]));
